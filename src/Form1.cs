@@ -287,6 +287,7 @@ private void InitCntls()
 		}
 		tbox[0].ReadOnly = true;  
 		tbox[0].MouseDown += new MouseEventHandler(box0_MouseDown);	
+		tbox[0].MouseMove += new MouseEventHandler(box0_MouseMove);
 		tbox[0].AllowDrop = true;		// drag/drop txt to box 0;
 		tbox[0].DragDrop += new DragEventHandler (DragDrop);
 		tbox[0].DragEnter += new DragEventHandler(DragEnter);	
@@ -768,6 +769,12 @@ private void box0_MouseDown(Object sender, MouseEventArgs e)
    {
    MessageBox.Show(ex.Message);
    }
+    }
+
+private void box0_MouseMove(Object sender, MouseEventArgs e)
+    {
+    if (dragf==0 || e.Button != MouseButtons.Left || dragBox.Contains(e.X, e.Y)) return;
+    tbox[0].DoDragDrop(new DataObject(DataFormats.FileDrop, new string[] {dpath}), DragDropEffects.Copy);
     }
 
 		private void DragDrop(Object sender, DragEventArgs e)
@@ -1644,7 +1651,7 @@ private void Pane_MouseClick(Object sender, MouseEventArgs e)
     private void timer2_Tick(object sender, System.EventArgs e)
     {
         timer2.Enabled = false; 
-        Rectangle RC = RectangleToScreen(Pane.ClientRectangle);   
+        Rectangle RC = Pane.RectangleToScreen(Pane.ClientRectangle);   
         Image img = capture(Pane, RC);
         img.Save(saveFileDialog1.FileName,System.Drawing.Imaging.ImageFormat.Jpeg);           
         

@@ -6,6 +6,13 @@ using System.Xml;
 
 namespace Eweretta
 {
+  // Where the Resourcer(LoadMethod) constructor takes its resources from.
+  public enum LoadMethod
+  {
+    FromCurrentCode,
+    FromCallingCode
+  }
+
   public class Resourcer
   {
     // Reflection support

@@ -1,0 +1,100 @@
+using System;
+using System.Drawing;
+using System.Threading;
+using System.Windows.Forms;
+using NUnit.Framework;
+
+namespace Eweretta.Tests
+{
+  [TestFixture]
+  public class GraphTests
+  {
+    // the bottom box graphed with the Graph button; gives the points listed
+    static string[] Graph(string expr)
+    {
+      App.Clear();
+      Form1.tbox[9].Text = expr;
+      App.Click("Graph");
+      App.Wait(delegate { return !App.Field<Thread>("Tread").IsAlive; });
+      Application.DoEvents();
+      return App.Top.Split(new char[] {'\n'}, StringSplitOptions.RemoveEmptyEntries);
+    }
+
+    // sets the preferences through the Pref dialog, pressing the button named
+    static void Pref(string button, params string[] vals)
+    {
+      App.Answer(delegate(Form f)
+      {
+        Form2 dlg = (Form2)f;
+        for (int i = 0; i < vals.Length; i++) dlg.box[i].Text = vals[i];
+        App.Press(dlg, button);
+      });
+      App.Click("Pref");
+    }
+
+    [Test]
+    public void GraphListsAndDrawsThePoints()
+    {
+      string[] pts = Graph("x*2");
+      Assert.IsTrue(Form1.Pane.Visible);
+      Assert.AreEqual("S3", Form1.butn[21].ButtonText);
+      Assert.AreEqual(32, pts.Length);
+      Assert.AreEqual("0  0", pts[0]);
+      Assert.AreEqual("310  620", pts[31]);
+    }
+
+    [Test]
+    public void PreferencesChangeTheGraphOnOkOnly()
+    {
+      Pref("OK", "0", "100", "5");
+      try
+      {
+        string[] pts = Graph("x");
+        Assert.AreEqual(20, pts.Length);
+        Assert.AreEqual("95  95", pts[19]);
+        Pref("Cancel", "0", "50", "1");
+        Assert.AreEqual(100, Form1.Xmax);
+      }
+      finally
+      {
+        Pref("OK", "0", "320", "10");
+      }
+    }
+
+    [Test]
+    public void PreferenceThatIsNotANumberIsRefused()
+    {
+      bool said = false;
+      App.Answer(delegate(Form f)
+      {
+        Form2 dlg = (Form2)f;
+        Assert.AreEqual("10", dlg.box[2].Text);
+        dlg.box[1].Text = "200";
+        dlg.box[2].Text = "abc";
+        App.Answer(delegate(Form m) { said = true; App.Press(m, "OK"); });
+        dlg.OK.PerformClick();
+        App.Press(dlg, "Cancel");
+      });
+      App.Click("Pref");
+      Assert.IsTrue(said);
+      Assert.AreEqual(320, Form1.Xmax);
+      Assert.AreEqual(10, Form1.Xint);
+    }
+
+    [Test]
+    public void RightClickOnTheGraphSavesAJpegOfThePane()
+    {
+      Graph("x - 100");
+      string file = System.IO.Path.GetFullPath("graph.jpg");
+      App.Field<SaveFileDialog>("saveFileDialog1").FileName = file;
+      App.Call("timer2_Tick", null, EventArgs.Empty);
+      using (Bitmap img = new Bitmap(file))
+      {
+        Assert.AreEqual(Form1.Pane.ClientSize, img.Size);
+        Assert.IsTrue(img.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Jpeg));
+        Color c = img.GetPixel(1, 1);   // the pane's black, not the window around it
+        Assert.IsTrue(c.R < 64 && c.G < 64 && c.B < 64, c.ToString());
+      }
+    }
+  }
+}
