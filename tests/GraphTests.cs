@@ -94,6 +94,11 @@ namespace Eweretta.Tests
         Assert.IsTrue(img.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Jpeg));
         Color c = img.GetPixel(1, 1);   // the pane's black, not the window around it
         Assert.IsTrue(c.R < 64 && c.G < 64 && c.B < 64, c.ToString());
+        int red = 0;   // the curve, its labels and the zero line
+        for (int x = 0; x < img.Width; x++)
+          for (int y = 0; y < img.Height; y++)
+            if (img.GetPixel(x, y).R > 160 && img.GetPixel(x, y).G < 80) red++;
+        Assert.Greater(red, img.Width);
       }
     }
   }

@@ -75,6 +75,7 @@ namespace Eweretta.Tests
     public void SettingsAreKeptOverAClose()
     {
       App.Form.Location = new System.Drawing.Point(30, 40);
+      App.Form.Size = new System.Drawing.Size(520, 720);
       Form1.Xmax = 123.5;
       Form1.Labint = 7;
       Form1.Labpts = false;
@@ -83,10 +84,12 @@ namespace Eweretta.Tests
       Form1.Labint = 4;
       Form1.Labpts = true;
       App.Form.Location = new System.Drawing.Point(0, 0);
+      App.Click("Size");
 
       object utility = Activator.CreateInstance(typeof(Form1).Assembly.GetType("Eweretta.Utility"));
       utility.GetType().GetMethod("GetReg").Invoke(utility, new object[] { App.Form, Form1.tbox[0] });
       Assert.AreEqual(new System.Drawing.Point(30, 40), App.Form.Location);
+      Assert.AreEqual(new System.Drawing.Size(520, 720), App.Form.Size);
       Assert.AreEqual(123.5, Form1.Xmax);
       Assert.AreEqual(7, Form1.Labint);
       Assert.IsFalse(Form1.Labpts);
@@ -94,6 +97,7 @@ namespace Eweretta.Tests
       Form1.Labint = 4;
       Form1.Labpts = true;
       App.Form.Location = new System.Drawing.Point(0, 0);
+      App.Click("Size");
     }
 
     [Test]
