@@ -1644,6 +1644,7 @@ private void Pane_MouseClick(Object sender, MouseEventArgs e)
       saveFileDialog1.Filter = "Image files (*.jpg)|*.jpg";
       DialogResult GG = saveFileDialog1.ShowDialog();
       if(GG != DialogResult.OK)return;   
+      if(GR != null) timer1.Enabled = true;   // re-plots the pane the dialog erased
       timer2.Enabled = true;
 
     }//pane mouse click

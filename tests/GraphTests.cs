@@ -86,8 +86,14 @@ namespace Eweretta.Tests
     {
       Graph("x - 100");
       string file = System.IO.Path.GetFullPath("graph.jpg");
-      App.Field<SaveFileDialog>("saveFileDialog1").FileName = file;
-      App.Call("timer2_Tick", null, EventArgs.Empty);
+      System.IO.File.Delete(file);
+      App.Answer(delegate(Form f)   // the save dialog: the file name typed, then Save
+      {
+        foreach (Control c in f.Controls) if (c is ComboBox) c.Text = file;
+        App.Press(f, "Save");
+      });
+      App.Call("Pane_MouseClick", Form1.Pane, new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
+      App.Wait(delegate { return System.IO.File.Exists(file); });
       using (Bitmap img = new Bitmap(file))
       {
         Assert.AreEqual(Form1.Pane.ClientSize, img.Size);
