@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading;
+using System.Globalization;
 
 namespace Eweretta
 {
@@ -142,7 +143,7 @@ namespace Eweretta
   int wordwrap = 1;
   public string dpath = "";
   FontDialog fontDialog1 = new FontDialog();
-  int fndx = -1;
+  int fndx = 0;
     public string[] lab = {"E","I","R","W","PF","VA","HP","EF","LV","LC","LE",
   "LM","LU","Sv", "Clr", "Vm","Graph","Pref", "Help","Size","Close", "S1", "Reg"};
   public int mode = 1;
@@ -761,6 +762,7 @@ private void box0_MouseDown(Object sender, MouseEventArgs e)
   try
    {
     dragBox = new Rectangle(new Point(e.X-(dragSize.Width/2),e.Y-(dragSize.Height/2)),dragSize);
+    if (File.Exists(dpath))  File.Delete(dpath);   // the file of the last click
     dpath = Path.GetTempFileName();
     if (File.Exists(dpath))  File.Delete(dpath);
     this.Wfile(dpath);
@@ -1413,6 +1415,7 @@ double RtoD(double rad)
       
       public void Graph()
       {
+      if(InvokeRequired) { Invoke(new ThreadStart(Graph)); return; }   // the controls and the parser are the window thread's
       if(Bread != null) Bread.Abort();
       Blink = true;  
       Bstart = new ThreadStart (Blinker);
@@ -1427,15 +1430,15 @@ double RtoD(double rad)
       double Xint = Form1.Xint;
       //--------------------------------------
       double x = Xmin;                  
+      try
+      {
       double maxPts = (Xmax - Xmin)/Xint; 
       double[] X = new double[(int)maxPts];
       double[] Y = new double[(int)maxPts];
-      try
-      {
-    	for(int I=0; I<Y.Length && x<Pane.Width; I++)
+    	for(int I=0; I<Y.Length; I++)
 	    {                       
       X[I] = x;              
-      expr = "x = "+x.ToString();
+      expr = "x = "+x.ToString(CultureInfo.InvariantCulture);
       m_parser.SetExpr(expr);
       m_parser.Eval();
       
@@ -1449,9 +1452,11 @@ double RtoD(double rad)
       }//for
       
       DrawGraph(X, Y, Pane);
+      timer1.Enabled = true;   // re-plots once the pane just shown has painted
      }
     catch (Exception Ex) 
     {
+      Blink = false;
       tbox[0].Text += "\r\n" + Ex.Message + "\r\n";
       Pane.Visible = false; Lview.Visible = false; tbox[0].Visible = true;
     }  
@@ -1459,6 +1464,8 @@ double RtoD(double rad)
 
  public void DrawGraph(double[] x, double[] y, PictureBox pane)
  {
+  if(GR != null) { GR.Dispose(); Lpeny.Dispose(); Lpenx.Dispose(); Zpen.Dispose(); Gpen.Dispose();
+                  Lbrushy.Dispose(); Lbrushx.Dispose(); Lfont.Dispose(); }
   GR = pane.CreateGraphics();
   Lpeny = new Pen(Color.Red, 1.0f);
   Lpenx = new Pen(Color.Yellow, 1.0f);
@@ -1484,7 +1491,7 @@ double RtoD(double rad)
     Array.Sort(yl);
     min = yl[0];
     offs = 0;
-    if(min<0) offs = min*-1;   
+    offs = min*-1;   
     max = yl[yl.Length - 1]; 
    for(int l=yl.Length-1; l>0; l--)
    {
@@ -1494,6 +1501,7 @@ double RtoD(double rad)
    }
  
     span = max - min;
+    if(span == 0) span = 1;    // a constant: one flat line
     double[] xl = new double[x.Length];     // temp arrays for sorting
     for ( i = 0; i<x.Length;i++)
     {
@@ -1520,7 +1528,7 @@ double RtoD(double rad)
     for(i=0; i<y.Length; i++)
     {      
       Lpts[i] = y[i].ToString("F3");    // plot labels
-      PT[i].X = (int)((x[i]-minx)*dy)/(int)xspan;
+      PT[i].X = (int)(((x[i]-minx)*dy)/xspan);
       PT[i].Y  = (int)((y[i]+offs)*span2);    // plot points
       PT[i].Y = dx - PT[i].Y;              
       if(y[i] > Ymax || y[i] < Ymin) PT[i].Y = -999;
@@ -1655,6 +1663,7 @@ private void Pane_MouseClick(Object sender, MouseEventArgs e)
         Rectangle RC = Pane.RectangleToScreen(Pane.ClientRectangle);   
         Image img = capture(Pane, RC);
         img.Save(saveFileDialog1.FileName,System.Drawing.Imaging.ImageFormat.Jpeg);           
+        img.Dispose();
         
     }
 
@@ -1943,14 +1952,14 @@ private void Solve(string sval, ref Double val)
  private string sOhms()
  {
    string expr = "Ohms("  
-               + E.ToString() + "," 
-               + I.ToString() + ","
-               + R.ToString() + "," 
-               + W.ToString() + ","
-               + PF.ToString()+ ","
-               + VA.ToString()+ ","
-               + HP.ToString()+ ","
-               + EFF.ToString()
+               + E.ToString(CultureInfo.InvariantCulture) + "," 
+               + I.ToString(CultureInfo.InvariantCulture) + ","
+               + R.ToString(CultureInfo.InvariantCulture) + "," 
+               + W.ToString(CultureInfo.InvariantCulture) + ","
+               + PF.ToString(CultureInfo.InvariantCulture)+ ","
+               + VA.ToString(CultureInfo.InvariantCulture)+ ","
+               + HP.ToString(CultureInfo.InvariantCulture)+ ","
+               + EFF.ToString(CultureInfo.InvariantCulture)
                + ")";
   return expr;
 }

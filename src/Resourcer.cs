@@ -76,7 +76,7 @@ namespace Eweretta
 
       // load icon
       Stream iStream = asm.GetManifestResourceStream(resFullyQualifiedName);
-      return new Icon(iStream);
+      using (iStream) return new Icon(iStream);
     }
 
     // Load xml document from container file.
@@ -91,7 +91,7 @@ namespace Eweretta
       // load xml document
       Stream iStream = asm.GetManifestResourceStream(resFullyQualifiedName);
       XmlDocument xdoc = new XmlDocument();
-      xdoc.Load(iStream);
+      using (iStream) xdoc.Load(iStream);
       return xdoc;
     }
 
@@ -128,6 +128,8 @@ namespace Eweretta
       int buffSize = 1024;
       Byte[] buff = new Byte[buffSize];
       int bytesRead;
+      using (iStream)
+      using (fStream)
       do
       {
         bytesRead = iStream.Read(buff, 0, buffSize);
@@ -149,6 +151,8 @@ namespace Eweretta
       int buffSize = 1024;
       Byte[] buff = new Byte[buffSize];
       int bytesRead;
+      using (iStream)
+      using (fStream)
       do
       {
         bytesRead = iStream.Read(buff, 0, buffSize);

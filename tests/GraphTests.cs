@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.Threading;
 using System.Windows.Forms;
 using NUnit.Framework;
@@ -20,6 +21,16 @@ namespace Eweretta.Tests
       return App.Top.Split(new char[] {'\n'}, StringSplitOptions.RemoveEmptyEntries);
     }
 
+    // red pixels in a picture of the pane: the curve, its labels and the zero line
+    static int Red(Bitmap img)
+    {
+      int red = 0;
+      for (int x = 0; x < img.Width; x++)
+        for (int y = 0; y < img.Height; y++)
+          if (img.GetPixel(x, y).R > 160 && img.GetPixel(x, y).G < 80) red++;
+      return red;
+    }
+
     // sets the preferences through the Pref dialog, pressing the button named
     static void Pref(string button, params string[] vals)
     {
@@ -35,25 +46,84 @@ namespace Eweretta.Tests
     [Test]
     public void GraphListsAndDrawsThePoints()
     {
+      App.Clear();   // the window is built before its top box is watched
+      Thread writer = null;   // the thread that lists the points
+      EventHandler listed = delegate { writer = Thread.CurrentThread; };
+      Form1.tbox[0].TextChanged += listed;
       string[] pts = Graph("x*2");
+      Form1.tbox[0].TextChanged -= listed;
+      Assert.AreSame(Thread.CurrentThread, writer);
       Assert.IsTrue(Form1.Pane.Visible);
       Assert.AreEqual("S3", Form1.butn[21].ButtonText);
       Assert.AreEqual(32, pts.Length);
       Assert.AreEqual("0  0", pts[0]);
       Assert.AreEqual("310  620", pts[31]);
+      App.Wait(delegate { return !App.Field<System.Windows.Forms.Timer>("timer1").Enabled; });
+      Application.DoEvents();
+      Rectangle rc = Form1.Pane.RectangleToScreen(Form1.Pane.ClientRectangle);
+      using (Bitmap shown = new Bitmap(rc.Width, rc.Height))
+      {
+        using (Graphics g = Graphics.FromImage(shown)) g.CopyFromScreen(rc.Location, Point.Empty, rc.Size);
+        Assert.Greater(Red(shown), rc.Width);   // the curve stays on the pane
+      }
     }
 
     [Test]
     public void PreferencesChangeTheGraphOnOkOnly()
     {
-      Pref("OK", "0", "100", "5");
+      Pref("OK", "0", "1000", "50");   // wider than the pane in pixels
       try
       {
         string[] pts = Graph("x");
         Assert.AreEqual(20, pts.Length);
-        Assert.AreEqual("95  95", pts[19]);
+        Assert.AreEqual("950  950", pts[19]);
         Pref("Cancel", "0", "50", "1");
-        Assert.AreEqual(100, Form1.Xmax);
+        Assert.AreEqual(1000, Form1.Xmax);
+      }
+      finally
+      {
+        Pref("OK", "0", "320", "10");
+      }
+    }
+
+    [Test]
+    public void AllPositiveValuesArePlottedInsideThePane()
+    {
+      Graph("x/10 + 60");
+      foreach (Point p in App.Field<Point[]>("PT"))
+        Assert.IsTrue(p.Y >= 0 && p.Y <= Form1.Pane.Height, p.ToString());
+    }
+
+    [Test]
+    public void FractionalXIsGraphedInACommaLocale()
+    {
+      CultureInfo was = Thread.CurrentThread.CurrentCulture;
+      Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+      try
+      {
+        Pref("OK", "0", "2", "0,5");
+        Assert.AreEqual("0,5  0,5", Graph("x")[1]);
+      }
+      finally
+      {
+        Pref("OK", "0", "320", "10");
+        Thread.CurrentThread.CurrentCulture = was;
+      }
+    }
+
+    [Test]
+    public void GraphErrorsAreShownAndStopTheBusyLight()
+    {
+      string[] lines = Graph("x +");
+      Assert.IsFalse(App.Form.Blink);
+      Assert.IsFalse(Form1.Pane.Visible);
+      Assert.IsTrue(Form1.tbox[0].Visible);
+      Assert.IsNotEmpty(lines);
+      Pref("OK", "10", "5", "1");   // Xmax below Xmin
+      try
+      {
+        Assert.IsNotEmpty(Graph("x"));
+        Assert.IsFalse(App.Form.Blink);
       }
       finally
       {
@@ -100,11 +170,7 @@ namespace Eweretta.Tests
         Assert.IsTrue(img.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Jpeg));
         Color c = img.GetPixel(1, 1);   // the pane's black, not the window around it
         Assert.IsTrue(c.R < 64 && c.G < 64 && c.B < 64, c.ToString());
-        int red = 0;   // the curve, its labels and the zero line
-        for (int x = 0; x < img.Width; x++)
-          for (int y = 0; y < img.Height; y++)
-            if (img.GetPixel(x, y).R > 160 && img.GetPixel(x, y).G < 80) red++;
-        Assert.Greater(red, img.Width);
+        Assert.Greater(Red(img), img.Width);
       }
     }
   }

@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using System.Windows.Forms;
 using NUnit.Framework;
 
@@ -55,6 +57,22 @@ namespace Eweretta.Tests
       StringAssert.EndsWith("HP = (EI * EFF * PF *1.732) / 746\nHP = 1.74128686327078\n",
         Solve("HP", "100", "10", null, null, "0.5", null, null, "1.5"));
       Supply(0);
+    }
+
+    [Test]
+    public void FractionalValuesSolveInACommaLocale()
+    {
+      CultureInfo was = Thread.CurrentThread.CurrentCulture;
+      Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+      try
+      {
+        Supply(0);
+        Assert.AreEqual("I = 1,5\nR = 2\nE = I*R\nE = 3\n", Solve("E", null, "1,5", "2"));
+      }
+      finally
+      {
+        Thread.CurrentThread.CurrentCulture = was;
+      }
     }
 
     [Test]
