@@ -1490,7 +1490,6 @@ double RtoD(double rad)
     
     Array.Sort(yl);
     min = yl[0];
-    offs = 0;
     offs = min*-1;   
     max = yl[yl.Length - 1]; 
    for(int l=yl.Length-1; l>0; l--)

@@ -61,11 +61,8 @@ namespace Eweretta.Tests
       App.Wait(delegate { return !App.Field<System.Windows.Forms.Timer>("timer1").Enabled; });
       Application.DoEvents();
       Rectangle rc = Form1.Pane.RectangleToScreen(Form1.Pane.ClientRectangle);
-      using (Bitmap shown = new Bitmap(rc.Width, rc.Height))
-      {
-        using (Graphics g = Graphics.FromImage(shown)) g.CopyFromScreen(rc.Location, Point.Empty, rc.Size);
+      using (Bitmap shown = (Bitmap)App.Call("capture", Form1.Pane, rc))
         Assert.Greater(Red(shown), rc.Width);   // the curve stays on the pane
-      }
     }
 
     [Test]
