@@ -78,7 +78,7 @@ namespace Eweretta
    // 
    // groupBox1
    // 
-   this.groupBox1.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(192)))), ((int)(((byte)(128)))));
+   this.groupBox1.BackColor = System.Drawing.Color.FromArgb(255, 192, 128);
    this.groupBox1.ForeColor = System.Drawing.Color.LightYellow;
    this.groupBox1.Location = new System.Drawing.Point(27, 184);
    this.groupBox1.Name = "groupBox1";
@@ -246,7 +246,7 @@ private void InitCntls()
 	cheader1.Text	= "User Functions";
 	cheader2.Text = "Remarks";
 	Lview.Name = "Lview";
-  Lview.BackColor = Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(255)))), ((int)(((byte)(192)))));
+  Lview.BackColor = Color.FromArgb(255, 255, 192);
   Lview.FullRowSelect = true;
   Lview.View = System.Windows.Forms.View.Details;
 	Lview.UseCompatibleStateImageBehavior = false;
@@ -261,7 +261,7 @@ private void InitCntls()
 	bheader1.Text	= "Math Functions";
 	bheader2.Text = "Remarks";
   Bview.Name = "Bview";
-  Bview.BackColor = Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(255)))), ((int)(((byte)(192)))));
+  Bview.BackColor = Color.FromArgb(255, 255, 192);
   Bview.FullRowSelect = true;
   Bview.View = System.Windows.Forms.View.Details;
 	Bview.UseCompatibleStateImageBehavior = false;
@@ -282,7 +282,7 @@ private void InitCntls()
 	 	{
       tbox[i] = new RichTextBox();
       tbox[i].BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-      tbox[i].BackColor = Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(255)))), ((int)(((byte)(225)))));   
+      tbox[i].BackColor = Color.FromArgb(255, 255, 225);   
       this.Controls.Add(tbox[i]);
 			tbox[i].Visible = false;  			
 		}
@@ -1512,7 +1512,7 @@ double RtoD(double rad)
     xspan = maxx - minx;
     Lpts = new String[y.Length];              // labels for each point
     int dx = pane.Height-Pbor;
-    span2 = (double)dx/span;
+    span2 = dx/span;
     int dy = pane.Width-Pbor;    
     Zline = dx/2;
     
@@ -1690,9 +1690,7 @@ private void Pane_MouseClick(Object sender, MouseEventArgs e)
     
     char[] split = {';'};
     if(str.IndexOf(';') == -1) str += ";  ";
-    string[] strs = new String[2];
-    
-    strs = str.Split(split,2);
+    string[] strs = str.Split(split,2);
     
     ListViewItem LVI = new ListViewItem(strs[0],0);
     LVI.SubItems.Add(strs[1]);

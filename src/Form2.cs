@@ -24,7 +24,7 @@ namespace Eweretta
   {
    double[] val = {Form1.Xmin, Form1.Xmax, Form1.Xint, Form1.Ymin, Form1.Ymax, Form1.Labint};
    Point pt = new Point(10,10);
-   for(int i=0; i<6; i++)
+   for(int i=0; i<box.Length; i++)
    {
     Label L = new Label();
     L.Text = lab[i];

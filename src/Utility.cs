@@ -510,7 +510,7 @@ namespace Eweretta
         {
             char[] delim = new char[1];
             delim[0] = ';';
-            string[] parms = new string[2];
+            string[] parms;
             string s = "";
 
             Form1.Lview.Items.Clear();
