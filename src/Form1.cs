@@ -397,7 +397,7 @@ public void Rewin(bool siz)
 {
  // Main interface creation
 
- int b1,b,nrb,her; 
+ int b1,b,butwid,butht; 
  
  if(!siz)
   {
@@ -433,25 +433,25 @@ public void Rewin(bool siz)
 
  b1 = bht + (bwid*6);
  b = bht + (gutrs*3);
- nrb = (maxwid-(8*gutrs))/8;
- her = (int)(nrb/1.3f);
+ butwid = (maxwid-(8*gutrs))/8;
+ butht = (int)(butwid/1.3f);
        
  int x = bwid;
  pt.X = x;
  pt.Y = b;
  for(int i=0; i<3; i++)
  {
-  rb[i].Width = nrb+gutrs+nrb/3;
+  rb[i].Width = butwid+gutrs+butwid/3;
   rb[i].Height = (bwid*4)+gutrs;
   pt.X = x;
   pt.Y = b;
   rb[i].Location = pt;
-  x += (nrb+(bwid*4));
+  x += (butwid+(bwid*4));
   rb[i].Visible = true;
  }
 
   b = bht + bwid;
-  x += nrb/3;
+  x += butwid/3;
   
   pt.X = x;
   pt.Y = b+bwid;
@@ -459,17 +459,17 @@ public void Rewin(bool siz)
   Led.Visible = true;
 
   x = bwid;
-  butn[21].Width = nrb;
-  butn[21].Height = her;
-  pt.X = x+((nrb+gutrs)*7);
+  butn[21].Width = butwid;
+  butn[21].Height = butht;
+  pt.X = x+((butwid+gutrs)*7);
   pt.Y = b+bwid;
   butn[21].Location = pt;
   butn[21].Visible = true;
   
   x = bwid;
-  butn[22].Width = nrb;
-  butn[22].Height = her;
-  pt.X = x+((nrb+(gutrs*3))*5);
+  butn[22].Width = butwid;
+  butn[22].Height = butht;
+  pt.X = x+((butwid+(gutrs*3))*5);
   pt.Y = b+bwid;
   butn[22].Location = pt;
   if(!reg)  butn[22].Visible = false;
@@ -480,71 +480,71 @@ public void Rewin(bool siz)
   x = bwid;
   for(int i=1; i<9; i++)
   {
-      tbox[i].Width = nrb;
-      tbox[i].Height = her;
+      tbox[i].Width = butwid;
+      tbox[i].Height = butht;
       pt.X = x;
       pt.Y = b1;
       tbox[i].Location = pt;
-      x += nrb+gutrs;
+      x += butwid+gutrs;
       tbox[i].Visible = true;
   }
    
   x = bwid;
-  b1 += her+gutrs;
+  b1 += butht+gutrs;
   
   for(int i=0; i<8; i++)
   {
-   butn[i].Width = nrb;
-   butn[i].Height = her;
+   butn[i].Width = butwid;
+   butn[i].Height = butht;
    pt.X = x;
    pt.Y = b1;
    butn[i].Location = pt;
-   x += nrb+gutrs;
+   x += butwid+gutrs;
    butn[i].Visible = true;   
   }
   
    x = bwid;
-   b1 += her+(gutrs*3);
+   b1 += butht+(gutrs*3);
    pt.X = x;
    pt.Y = b1;
    groupBox1.Width = maxwid;
    groupBox1.Location = pt;
   
    x = bwid;
-   b1 += her;
+   b1 += butht;
    tbox[9].Width = maxwid;
-   tbox[9].Height = her+gutrs;
+   tbox[9].Height = butht+gutrs;
    pt.X = x;
    pt.Y = b1;
    tbox[9].Location = pt;
    tbox[9].Visible = true;
    
    x = bwid;
-   b1 += her+gutrs*4;
+   b1 += butht+gutrs*4;
    
    for(int i=8; i<16; i++)
    {
-    butn[i].Width = nrb;
-    butn[i].Height = her;
+    butn[i].Width = butwid;
+    butn[i].Height = butht;
     pt.X = x;
     pt.Y = b1;
     butn[i].Location = pt;
-    x += nrb+gutrs;
+    x += butwid+gutrs;
     butn[i].Visible = true;    
    }
    
    x = bwid;
-   b1 += her+(gutrs*8);
-   nrb = nrb+(nrb/2);
+   b1 += butht+(gutrs*8);
+   butwid = butwid+(butwid/2);
 
    for(int i=16; i<21; i++)
    {
-    butn[i].Width = nrb;
-    butn[i].Height = her;
+    butn[i].Width = butwid;
+    butn[i].Height = butht;
     pt.X = x;
     pt.Y = b1;
     butn[i].Location = pt;
-    x += nrb+gutrs;
+    x += butwid+gutrs;
     butn[i].Visible = true;    
    }
 }//rewin
@@ -1268,9 +1268,9 @@ public double DecH (double val)
     val = Convert.ToUInt32(val.ToString(),8);
     d = Convert.ToDouble(val);
     }	
-    catch (Exception E)  
+    catch (Exception Ex)  
     {
-    Dis(E.Message, Color.Red);
+    Dis(Ex.Message, Color.Red);
     } 
     return d;
   }
@@ -1285,9 +1285,9 @@ public double DecH (double val)
     val = Convert.ToUInt32(val.ToString(),2);
     d = Convert.ToDouble(val);
     }	
-    catch (Exception E)
+    catch (Exception Ex)
     {
-    Dis(E.Message, Color.Red);
+    Dis(Ex.Message, Color.Red);
     } 
     return d;
   }
@@ -1435,19 +1435,19 @@ double RtoD(double rad)
       double maxPts = (Xmax - Xmin)/Xint; 
       double[] X = new double[(int)maxPts];
       double[] Y = new double[(int)maxPts];
-    	for(int I=0; I<Y.Length; I++)
+    	for(int i=0; i<Y.Length; i++)
 	    {                       
-      X[I] = x;              
+      X[i] = x;              
       expr = "x = "+x.ToString(CultureInfo.InvariantCulture);
       m_parser.SetExpr(expr);
       m_parser.Eval();
       
       expr = tbox[9].Text.Trim();
       m_parser.SetExpr(expr);
-      Y[I] = (float) m_parser.Eval();
+      Y[i] = (float) m_parser.Eval();
 
       x += Xint;                                        
-      tbox[0].Text += X[I] + "  " + Y[I] + "\r\n"; 
+      tbox[0].Text += X[i] + "  " + Y[i] + "\r\n"; 
       
       }//for
       
@@ -1511,10 +1511,10 @@ double RtoD(double rad)
     maxx = xl[x.Length -1]; 
     xspan = maxx - minx;
     Lpts = new String[y.Length];              // labels for each point
-    int dx = pane.Height-Pbor;
-    span2 = dx/span;
-    int dy = pane.Width-Pbor;    
-    Zline = dx/2;
+    int dy = pane.Height-Pbor;
+    span2 = dy/span;
+    int dx = pane.Width-Pbor;    
+    Zline = dy/2;
     
     double vert =  (max+min)/2;   // draw labels
     Laby[0] = min.ToString("F3");
@@ -1527,9 +1527,9 @@ double RtoD(double rad)
     for(i=0; i<y.Length; i++)
     {      
       Lpts[i] = y[i].ToString("F3");    // plot labels
-      PT[i].X = (int)(((x[i]-minx)*dy)/xspan);
+      PT[i].X = (int)(((x[i]-minx)*dx)/xspan);
       PT[i].Y  = (int)((y[i]+offs)*span2);    // plot points
-      PT[i].Y = dx - PT[i].Y;              
+      PT[i].Y = dy - PT[i].Y;              
       if(y[i] > Ymax || y[i] < Ymin) PT[i].Y = -999;
       string sy = Convert.ToString(y[i]);
       if(sy == "Infinity") PT[i].Y = -999;
@@ -1649,8 +1649,8 @@ private void Pane_MouseClick(Object sender, MouseEventArgs e)
       saveFileDialog1.FileName = "Graph1";
       saveFileDialog1.DefaultExt = "jpg";
       saveFileDialog1.Filter = "Image files (*.jpg)|*.jpg";
-      DialogResult GG = saveFileDialog1.ShowDialog();
-      if(GG != DialogResult.OK)return;   
+      DialogResult DR = saveFileDialog1.ShowDialog();
+      if(DR != DialogResult.OK)return;   
       if(GR != null) timer1.Enabled = true;   // re-plots the pane the dialog erased
       timer2.Enabled = true;
 
