@@ -295,8 +295,6 @@ namespace Eweretta
                 Microsoft.Win32.RegistryKey rkey = rb.OpenSubKey("lfHeight");
                 lf.lfHeight = (int)rkey.GetValue("");
                 rkey = rb.OpenSubKey("lfWidth");
-                lf.lfWidth =(int) rkey.GetValue("");
-                rkey = rb.OpenSubKey("lfWidth");
                 lf.lfWidth = (int)rkey.GetValue("");
                 rkey = rb.OpenSubKey("lfEscapement");
                 lf.lfEscapement = (int)rkey.GetValue("");
